@@ -1,0 +1,254 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using System.Collections.Generic;
+
+namespace MiningGame {
+    /// <summary>
+    /// Width and Height count chunks, not tiles. Each chunk holds 16x16 tiles and each tile is 16
+    /// pixels, so a chunk spans 256 pixels.
+    /// </summary>
+    public class Map {
+        public enum BlockType {
+            None,
+            Dirt,
+            Stone,
+            DirtGold,
+            StoneGold,
+            Bedrock,
+            Block
+        };
+
+        public const int CHUNKSIZE = 16;
+        public const int TILESIZE = 16;
+        public int Width;
+        public int Height;
+
+        private Chunk[] m_Chunks;
+        private LightChunk[] m_Light;
+        private Texture2D m_Texture;
+
+        public Map(int width, int height) {
+            Width = width;
+            Height = height;
+            // Chunks are stored row by row at index chunkX + Width * chunkY, and the light chunks
+            // use the same layout.
+            m_Chunks = new Chunk[Width * Height];
+            m_Light = new LightChunk[Width * Height];
+            for (int i = 0; i < Width * Height; i++) {
+                m_Chunks[i] = new Chunk();
+                m_Light[i] = new LightChunk();
+            }
+        }
+
+        //x/y here are absolute, so chunk offset is NOT taken into account
+        public void Set(int x, int y, uint val) {
+            // x must lie in 0..Width*16-1 and y in 0..Height*16-1, since nothing here checks them.
+            // Example: tile (35, 4) is tile (3, 4) of chunk (2, 0).
+            int chunkX = (int) System.MathF.Floor(x / 16f);
+            int chunkY = (int) System.MathF.Floor(y / 16f);
+            int cX = x % 16;
+            int cY = y % 16;
+
+            m_Chunks[chunkX + Width * chunkY].Set(cX, cY, val);
+        }
+
+        //x/y here are absolute, so chunk offset is NOT taken into account
+        public uint Get(int x, int y) {
+            int chunkX = (int) System.MathF.Floor(x / 16f);
+            int chunkY = (int) System.MathF.Floor(y / 16f);
+            int cX = x % 16;
+            int cY = y % 16;
+
+            return m_Chunks[chunkX + Width * chunkY].Get(cX, cY);
+        }
+
+        //Get value at absolute pos, but dont crash if x/y is out of bounds
+        public uint GetSafe(int x, int y) {
+            // Tiles outside the map read as Bedrock, so the map edge counts as solid for lighting.
+            if (x < 0 || x >= Width * 16 || y < 0 || y >= Height * 16) return (uint)BlockType.Bedrock;
+            
+            return Get(x, y);
+        }
+        
+        //This function gets a value from an absolute position, assuming the coords are NEVER out of bounds
+        public uint GetAtPos(Vector2 position) {
+            // Pixels to tiles: pixel (40, 17) is tile (2, 1).
+            int x = (int)(position.X / 16);
+            int y = (int)(position.Y / 16);
+
+            return Get(x, y);
+        }
+
+        //This function gets a value from an absolute position, but if coords are out of bounds it won't crash
+        public uint GetAtPosSafe(Vector2 position) {
+            // These bounds are in pixels: Width chunks of 16 tiles of 16 pixels.
+            if (position.X < 0 || position.X >= Width * 16 * 16 || position.Y < 0 || position.Y >= Height * 16 * 16) return (uint)BlockType.Bedrock;
+
+            return GetAtPos(position);
+        }
+
+        public void SetAtPosSafe(Vector2 position, uint val) {
+            if (position.X < 0 || position.X >= Width * 16 * 16 || position.Y < 0 || position.Y >= Height * 16 * 16) return;
+
+            SetAtPos(position, val);
+        }
+
+        public void SetAtPos(Vector2 position, uint val) {
+            int x = (int) (position.X / 16);
+            int y = (int) (position.Y / 16);
+
+            Set(x, y, val);
+        }
+
+        public Vector2 GetRelPos(Vector2 position) {
+            int x = (int) (position.X / 16);
+            int y = (int) (position.Y / 16);
+
+            return new Vector2(x, y);
+        }
+
+        public Chunk GetChunk(int x, int y) {
+            // Takes tile coordinates and returns the chunk holding that tile, or null outside the
+            // map.
+            if (x < 0 || x >= 16 * Width || y < 0 || y >= 16 * Height) return null;
+
+            int chunkX = (int) System.MathF.Floor((float)x / 16f);
+            int chunkY = (int) System.MathF.Floor((float)y / 16f);
+            return m_Chunks[chunkX + Width * chunkY];
+        }
+        
+        public Chunk GetChunkNormalCoords(int x, int y) {
+            // Takes chunk coordinates, unlike GetChunk.
+            if (x < 0 || x >= Width || y < 0 || y >= Height) return null;
+            return m_Chunks[x + Width * y];
+        }
+
+        public List<Vector2> GetChunksCollision(Bounds bounds) {
+            List<Vector2> chunks = new List<Vector2>();
+            Vector2 origin = new Vector2(bounds.Left, bounds.Top);
+            // Chunk of the box's top-left corner, still fractional: pixel (300, 40) gives tile
+            // (18, 2), so chunk (1.125, 0.125).
+            Vector2 unroundedTopRightChunk = GetRelPos(origin) / new Vector2(16f);
+
+            // Collects the top-left tile of each in-map chunk in the 3x3 block around that chunk,
+            // such as (16, 0) for chunk (1, 0). Both offsets run -1..1, so the block is covered
+            // whichever axis each is added to. A box reaching more than one chunk past its
+            // top-left chunk is only partly covered.
+            for (int y = -1; y <= 1; y++) {
+                for (int x = -1; x <= 1; x++) {
+                    //round down
+                    Vector2 topRightChunk = new Vector2((int) unroundedTopRightChunk.X + y, (int) unroundedTopRightChunk.Y + x) * 16;
+                    if (topRightChunk.X < 0 || topRightChunk.X >= Width * 16 || topRightChunk.Y < 0 || topRightChunk.Y >= Height * 16) continue;
+
+                    chunks.Add(topRightChunk);
+                }
+            }
+            return chunks;
+        }
+
+        public List<Bounds> GetCollidedBounds(Bounds bounds) {
+            List<Bounds> collidedBounds = new List<Bounds>();
+
+            List<Vector2> chunks = GetChunksCollision(bounds);
+            foreach(Vector2 chunk in chunks) {
+                for (int iY = 0; iY < 16; iY++) {
+                    for (int iX = 0; iX < 16; iX++) {
+                        // Every chunk origin passed the map check, so these tile reads stay in
+                        // range. Tile value 0 never collides.
+                        if (Get((int) (chunk.X + iX), (int) (chunk.Y + iY)) == 0) continue;
+
+                        Bounds testedBounds = new Bounds((chunk.X + iX) * 16, (chunk.Y + iY) * 16, 16, 16);
+                        if (Collision.AABBvsAABB(bounds, testedBounds)) {
+                            collidedBounds.Add(testedBounds);
+                        }
+                    }
+                }
+            }
+            return collidedBounds;
+
+        }
+
+        public float GetLuminosity(int x, int y) {
+            // Starting at -1 cancels the centre tile, which callers only pass when it is solid,
+            // leaving 24 neighbours in the 5x5 block. No solid neighbours gives 1, 12 gives 0.5,
+            // all 24 give 0. An empty centre could give up to 1 + 1/24.
+            float neighbours = -1;
+            for (int iX = -2; iX <= 2; iX++) {
+                for (int iY = -2; iY <= 2; iY++) {
+                    uint value = GetSafe(x + iX, y + iY);
+                    if (value != (uint)BlockType.None) {
+                        neighbours++;
+                    }
+                }
+            }
+            return 1 - (neighbours) / (24f);
+        }
+
+        public void RecalculateLight() {
+            //This function shouldn't be used at runtime
+            for (int y = 0; y < Height * 16; y++) {
+                for (int x = 0; x < Width * 16; x++) {
+                    uint value = GetSafe(x, y);
+                    // Empty tiles are skipped and keep whatever light value they already had.
+                    if (value == (uint)BlockType.None) continue;
+
+                    int chunkX = x / 16;
+                    int chunkY = y / 16;
+                    int chunkTileX = x % 16;
+                    int chunkTileY = y % 16;
+
+                    m_Light[chunkX + Width * chunkY].Set(chunkTileX, chunkTileY, GetLuminosity(x, y));
+                }
+            }
+        }
+
+        public void RecalculateChunkLight(int x, int y) {
+            for (int iY = 0; iY < 16; iY++) {
+                for (int iX = 0; iX < 16; iX++) {
+                    uint value = GetSafe(x * 16 + iX, y * 16 + iY);
+                    if (value == (uint)BlockType.None) continue;
+
+                    // x and y are chunk coordinates and must be inside the map, which
+                    // RecalculateLightAtPos checks.
+                    m_Light[x + Width * y].Set(iX, iY, GetLuminosity(iX + x * 16, iY + y * 16));
+                }
+            }
+        }
+
+        public void RecalculateLightAtPos(Vector2 position) {
+            // Pixels to whole tiles, then to a fractional chunk: pixel (600, 100) gives tile (37,
+            // 6), chunk (2.3125, 0.375), truncated to (2, 0).
+            Vector2 chunkPos = Vector2.Floor(position / 16f) / 16;
+
+            // Luminosity reads two tiles in every direction, so a change can alter light in
+            // neighbouring chunks. That is why all 3x3 chunks are recomputed.
+            for (int y = -1; y <= 1; y++) {
+                for (int x = -1; x <= 1; x++) {
+                    int twistedX = (int) chunkPos.X + y;
+                    int twistedY = (int) chunkPos.Y + x;
+                    if (twistedX < 0 || twistedX >= Width || twistedY < 0 || twistedY >= Height) continue;
+
+                    RecalculateChunkLight(twistedX, twistedY);
+                }
+            }
+        }
+
+        public void Draw(SpriteBatch spriteBatch, Camera camera) {
+            for (int i=0;i< Width * Height; i++) {
+                // Pixel origin of chunk i. Chunks outside the camera's visible area are not drawn.
+                int x = (i % Width) * 16 * 16;
+                int y = (i / Width) * 16 * 16;
+
+                Bounds chunkBounds = new Bounds(x, y, 16 * 16, 16 * 16);
+                if (!Collision.AABBvsAABB(chunkBounds, camera.VisibleArea)) continue;
+
+                // m_Texture is null until SetTexture is called.
+                m_Chunks[i].Draw(m_Texture, spriteBatch, x, y, m_Light[i]);
+            }
+        }
+
+        public void SetTexture(Texture2D texture) {
+            m_Texture = texture;
+        }
+    }
+}
