@@ -103,7 +103,7 @@ namespace MiningGame
                     {
                         breaker.Break(mouseCoordinates, m_Strength, gameTime);
 
-                        dir = Math.Sign(relativePosition.X - _position.X + _texture.Width / 2);
+                        dir = System.Math.Sign(relativePosition.X - _position.X + _texture.Width / 2);
                         rotationalAcceleration = .1f;
                     }
 
@@ -114,7 +114,7 @@ namespace MiningGame
                         breaker.Place(mouseCoordinates, 6, ref blocks);
                         Scene.GameManager.GetMap().RecalculateLightAtPos(mouseCoordinates);
 
-                        dir = Math.Sign(relativePosition.X - _position.X + _texture.Width / 2);
+                        dir = System.Math.Sign(relativePosition.X - _position.X + _texture.Width / 2);
                     }
                 }
 
@@ -360,10 +360,10 @@ namespace MiningGame
         {
             if (Collision.AABBvsAABB(Bounds, shape))
             {
-                float distance = Collision.DistanceCollision(Math.Sign(_velocity.X), _position.X + _texture.Width, shape.Left, _position.X, shape.Right);
+                float distance = Collision.DistanceCollision(System.Math.Sign(_velocity.X), _position.X + _texture.Width, shape.Left, _position.X, shape.Right);
                 // Pushes the player back against the direction of motion; with zero velocity the
                 // sign is 0 and nothing moves.
-                _position.X += -Math.Sign(_velocity.X) * distance;
+                _position.X += -System.Math.Sign(_velocity.X) * distance;
                 _velocity.X = 0;
                 _acceleration.X = 0;
             }
@@ -373,7 +373,7 @@ namespace MiningGame
         {
             if (Collision.AABBvsAABB(Bounds, shape))
             {
-                int sign = Math.Sign(_velocity.Y);
+                int sign = System.Math.Sign(_velocity.Y);
                 float distance = Collision.DistanceCollision(sign, _position.Y + _texture.Height, shape.Top, _position.Y, shape.Bottom);
 
                 // Only falling into a surface sets grounded; hitting a ceiling does not.

@@ -8,8 +8,6 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using MazeGeneration;
-
 namespace MiningGame
 {
     //"class" for the tiles
@@ -90,7 +88,7 @@ namespace MiningGame
     /// Tile map stored as flat row-major arrays, where cell (x, y) is at index x + y * width. Id 0
     /// means empty and id n uses tileset slice n - 1.
     /// </summary>
-    public class Map
+    public class TileMap
     {
         Tile[] tiles, breakableTiles;
         
@@ -116,7 +114,7 @@ namespace MiningGame
         /// Parses a tmx map node; "../" in the tileset paths is replaced with assetsDir. Spawn and
         /// Finish objects must be present, or the lookups below fail.
         /// </summary>
-        public Map(XmlNode map, string assetsDir)
+        public TileMap(XmlNode map, string assetsDir)
         {
             CultureInfo ci = new CultureInfo("en-US");
             Thread.CurrentThread.CurrentCulture = ci;
@@ -158,7 +156,7 @@ namespace MiningGame
                             // / tileset.Width, each step being tile size plus spacing, offset by
                             // the margin. Example: with 5 columns and 16 px tiles with spacing 2
                             // and margin 1, gid 7 is column 1, row 1, giving (19, 19).
-                            tiles[i].Slice = new Rectangle(((Convert.ToInt32(data[i]) - 1) % tileset.Width) * (tileWidth + tileset.Spacing) + tileset.Margin, (int)Math.Floor((float)(Convert.ToInt32(data[i]) - 1)/(float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight);
+                            tiles[i].Slice = new Rectangle(((Convert.ToInt32(data[i]) - 1) % tileset.Width) * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((float)(Convert.ToInt32(data[i]) - 1)/(float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight);
                         }
                         else
                         {
@@ -260,7 +258,7 @@ namespace MiningGame
             {
                 tiles[x + y * width] = new Tile();
                 tiles[x + y * width].Set = tileset;
-                tiles[x + y * width].Slice = new Rectangle((id - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)Math.Floor((id - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing), tileWidth, tileHeight);
+                tiles[x + y * width].Slice = new Rectangle((id - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((id - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing), tileWidth, tileHeight);
             }
             else
             {
@@ -272,9 +270,9 @@ namespace MiningGame
         {
             // Converts a world position to tile coordinates using a fixed 16 px tile.
             Vector2 c = Vector2.Floor(b / 16f);
-            lighting[(int)Math.Max(Math.Min(c.X, width), 0) + (int)Math.Max(Math.Min(c.Y, height), 0) * width] = 5;
+            lighting[(int)System.Math.Max(System.Math.Min(c.X, width), 0) + (int)System.Math.Max(System.Math.Min(c.Y, height), 0) * width] = 5;
 
-            LightSpread((int)Math.Max(Math.Min(c.X, width), 0), (int)Math.Max(Math.Min(c.Y, height), 0));
+            LightSpread((int)System.Math.Max(System.Math.Min(c.X, width), 0), (int)System.Math.Max(System.Math.Min(c.Y, height), 0));
         }
 
         private void LightSpread(int v1, int v2)
@@ -285,7 +283,7 @@ namespace MiningGame
             {
                 for (int j = v1 - radius; j < v1 + radius; j++)
                 {
-                    lighting[Math.Max(Math.Min(i, width - 1), 0) + Math.Max(Math.Min(j, height - 1), 0) * height] = (int)Math.Max((float)lighting[Math.Max(Math.Min(i, width - 1), 0) + Math.Max(Math.Min(j, height - 1), 0) * height], 5 - (Math.Abs(i + j) - v1 - v2));
+                    lighting[System.Math.Max(System.Math.Min(i, width - 1), 0) + System.Math.Max(System.Math.Min(j, height - 1), 0) * height] = (int)System.Math.Max((float)lighting[System.Math.Max(System.Math.Min(i, width - 1), 0) + System.Math.Max(System.Math.Min(j, height - 1), 0) * height], 5 - (System.Math.Abs(i + j) - v1 - v2));
                 }
             }
         }
@@ -406,7 +404,7 @@ namespace MiningGame
                     pos.Y = y * tileHeight;
 
                     batch.Draw(tileset.Texture, pos, //Calculation for the position of the tile
-                        new Rectangle((t - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)Math.Floor((float)(t - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing), tileWidth, tileHeight),
+                        new Rectangle((t - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((float)(t - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing), tileWidth, tileHeight),
                         Color.White * 1, 0f, Vector2.Zero, 1f * Vector2.One, SpriteEffects.None, 0);
                 }
             }
@@ -420,8 +418,8 @@ namespace MiningGame
             List<Bounds> drawnTiles = new List<Bounds>();
             // Only tests the cells under the entity's box, from the floor of its left edge to the
             // floor of its right edge, instead of the whole map.
-            for (int a = (int)Math.Floor(entityBounds.Left / tileWidth); a <= (int)Math.Floor(entityBounds.Right / tileWidth); a++)
-                for (int y = (int)Math.Floor(entityBounds.Top / tileHeight); y <= (int)Math.Floor(entityBounds.Bottom / tileHeight); y++)
+            for (int a = (int)System.Math.Floor(entityBounds.Left / tileWidth); a <= (int)System.Math.Floor(entityBounds.Right / tileWidth); a++)
+                for (int y = (int)System.Math.Floor(entityBounds.Top / tileHeight); y <= (int)System.Math.Floor(entityBounds.Bottom / tileHeight); y++)
                 {
                     var t = GetBlock(a, y);
 
