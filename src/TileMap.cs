@@ -283,7 +283,7 @@ namespace MiningGame
             {
                 for (int j = v1 - radius; j < v1 + radius; j++)
                 {
-                    lighting[System.Math.Max(System.Math.Min(i, width - 1), 0) + System.Math.Max(System.Math.Min(j, height - 1), 0) * height] = (int)System.Math.Max((float)lighting[System.Math.Max(System.Math.Min(i, width - 1), 0) + System.Math.Max(System.Math.Min(j, height - 1), 0) * height], 5 - (System.Math.Abs(i + j) - v1 - v2));
+                    lighting[System.Math.Max(System.Math.Min(j, width - 1), 0) + System.Math.Max(System.Math.Min(i, height - 1), 0) * width] = (int)System.Math.Max((float)lighting[System.Math.Max(System.Math.Min(j, width - 1), 0) + System.Math.Max(System.Math.Min(i, height - 1), 0) * width], 5 - (System.Math.Abs(i - v2) + System.Math.Abs(j - v1)));
                 }
             }
         }
@@ -374,9 +374,7 @@ namespace MiningGame
                     pos.Y = y * tileHeight;
 
                     batch.Draw(tileset.Texture, pos, //Calculation for the position of the tile
-                        new Rectangle(tiles[a + y * width].Slice.Left |
-                        tiles[a + y * width].Slice.Right, tiles[a + y * width].Slice.Top |
-                        tiles[a + y * width].Slice.Bottom, tileWidth, tileHeight),
+                        tiles[a + y * width].Slice,
                         Color.White * GetLuminosity(a, y), 0f, Vector2.Zero, 1f * Vector2.One, SpriteEffects.None, 0);
 
                     drawnTiles.Add(tiles[a + y * width]);
