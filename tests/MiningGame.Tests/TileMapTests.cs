@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Xml;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace MiningGame.Tests
+{
+    [Collection("Game")]
+    public class TileMapTests
+    {
+        [Fact]
+        public void LoadsLayersObjectsAndCollisionFromATmxLevel()
+        {
+            string assetsDir = Path.Combine(AppContext.BaseDirectory, "Data") + "/";
+            XmlDocument level = new XmlDocument();
+            level.Load(assetsDir + "level.tmx");
+
+            TileMap map = new TileMap(level.SelectSingleNode("map"), assetsDir);
+
+            Assert.Equal(5, map.GetBlock(2, 2));
+            Assert.Equal(0, map.GetBlock(2, 1));
+            Assert.Equal(2, map.GetLayer(0)[1, 2]);
+            Assert.Equal(6, map.GetLayer(1)[1, 0]);
+            LayerData objects = map.GetObjectData();
+            Assert.Equal(new Vector3(0, 32, 48), Assert.Single(objects.StaticObjects));
+            Assert.Equal(new[] { new Vector2(4, 16), new Vector2(40, 16) }, objects.Interactables);
+            Assert.Equal(new Vector2(4, 16), objects.Spawn);
+            Assert.Equal(new Vector2(40, 16), objects.Finish);
+
+            map.SetBlock(3, 0, 3);
+            Assert.Equal(3, map.GetBlock(3, 0));
+            Assert.Single(map.GetCollidedBounds(new Bounds(20, 30, 8, 8)));
+            Assert.Empty(map.GetCollidedBounds(new Bounds(20, 10, 8, 8)));
+
+            map.RecalculateLightAtPos(new Vector2(1 * 16 + 4, 4));
+            Assert.Equal(1, map.GetLuminosity(1, 0));
+            Assert.Equal(0.8f, map.GetLuminosity(2, 0));
+            Assert.Equal(0.8f, map.GetLuminosity(1, 1));
+            Assert.Equal(0.2f, map.GetLuminosity(3, 2), 0.001f);
+        }
+    }
+}
