@@ -36,10 +36,10 @@ namespace MiningGame
                 case Map.BlockType.Dirt:
                 case Map.BlockType.DirtGold:
                 case Map.BlockType.Block:
-                    return 0.5f;
+                    return 0.25f;
                 case Map.BlockType.Stone:
                 case Map.BlockType.StoneGold:
-                    return 1f;
+                    return 0.5f;
                 default:
                     return 0f;
             }

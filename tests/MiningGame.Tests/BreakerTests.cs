@@ -19,10 +19,11 @@ namespace MiningGame.Tests
             m_Map.Set(5, 2, (uint)Map.BlockType.Bedrock);
         }
 
-        // As Player does each frame while the left button is held: Break, then Update.
-        private void Dig(int x, int y, float seconds)
+        // As Player does in each 0.1 s frame while the left button is held: Break, then Update.
+        // At strength 0.5, Dirt takes 5 frames and Stone 10.
+        private void Dig(int x, int y, int frames)
         {
-            for (int i = 0; i < seconds * 10; i++)
+            for (int i = 0; i < frames; i++)
             {
                 m_Breaker.Break(new Vector2(x * 16 + 5, y * 16 + 9), 0.5f, GameFixture.Frame(0.1));
                 m_Breaker.Update(GameFixture.Frame(0.1), ref m_Blocks, ref m_Gold);
@@ -32,8 +33,8 @@ namespace MiningGame.Tests
         [Fact]
         public void DiggingLongEnoughEmptiesTheTileAndCountsIt()
         {
-            Dig(2, 2, 1.1f);
-            Dig(4, 2, 2.1f);
+            Dig(2, 2, 6);
+            Dig(4, 2, 11);
 
             Assert.Equal((uint)Map.BlockType.None, m_Map.Get(2, 2));
             Assert.Equal((uint)Map.BlockType.None, m_Map.Get(4, 2));
@@ -44,8 +45,8 @@ namespace MiningGame.Tests
         [Fact]
         public void StoneIsHarderThanDirtAndBedrockNeverBreaks()
         {
-            Dig(3, 2, 1.1f);
-            Dig(5, 2, 30);
+            Dig(3, 2, 6);
+            Dig(5, 2, 300);
 
             Assert.Equal((uint)Map.BlockType.Stone, m_Map.Get(3, 2));
             Assert.Equal((uint)Map.BlockType.Bedrock, m_Map.Get(5, 2));
@@ -55,11 +56,11 @@ namespace MiningGame.Tests
         [Fact]
         public void LettingGoOrMovingToAnotherTileStartsOver()
         {
-            Dig(2, 2, 0.7f);
+            Dig(2, 2, 4);
             m_Breaker.Update(GameFixture.Frame(0.1), ref m_Blocks, ref m_Gold);
-            Dig(2, 2, 0.7f);
-            Dig(3, 2, 0.1f);
-            Dig(2, 2, 0.7f);
+            Dig(2, 2, 4);
+            Dig(3, 2, 1);
+            Dig(2, 2, 4);
 
             Assert.Equal((uint)Map.BlockType.Dirt, m_Map.Get(2, 2));
         }
