@@ -15,7 +15,7 @@ namespace MiningGame
         private Texture2D m_BreakingTileset;
         private Timer m_SoundTimer = new Timer(BreakSoundInterval);
 
-        private Point m_Tile;
+        private Vector2 m_Tile;
         private float m_Damage, m_Hardness;
         private bool m_Hit;
         private int m_Blocks, m_Gold;
@@ -52,7 +52,7 @@ namespace MiningGame
         public void Break(Vector2 position, float strength, GameTime gameTime)
         {
             m_Hit = true;
-            Point tile = (position / Map.TILESIZE).ToPoint();
+            Vector2 tile = m_Map.GetRelPos(position);
             uint type = m_Map.GetAtPosSafe(position);
             if (tile != m_Tile)
             {
@@ -126,7 +126,7 @@ namespace MiningGame
             int stages = m_BreakingTileset.Width / Map.TILESIZE;
             int stage = System.Math.Min((int)(m_Damage / m_Hardness * stages), stages - 1);
             Rectangle source = new Rectangle(stage * Map.TILESIZE, 0, Map.TILESIZE, Map.TILESIZE);
-            spriteBatch.Draw(m_BreakingTileset, (m_Tile * new Point(Map.TILESIZE)).ToVector2(), source, Color.White);
+            spriteBatch.Draw(m_BreakingTileset, m_Tile * Map.TILESIZE, source, Color.White);
         }
     }
 }
