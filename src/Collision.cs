@@ -23,7 +23,7 @@ namespace MiningGame
             if (dir == 1)
                 return front - leftBound;
             if (dir == -1)
-                return back - rightBound - 1;
+                return rightBound - back;
 
             return 0f;
         }

@@ -19,7 +19,7 @@ namespace MiningGame.Tests
         public void PushOutFollowsTheDirectionOfMotion()
         {
             Assert.Equal(3, Collision.DistanceCollision(1, 19, 16, 7, 32));
-            Assert.Equal(1, Collision.DistanceCollision(-1, 40, 16, 30, 28));
+            Assert.Equal(3, Collision.DistanceCollision(-1, 41, 16, 29, 32));
             Assert.Equal(0, Collision.DistanceCollision(0, 19, 16, 7, 32));
         }
 
