@@ -321,6 +321,9 @@ namespace MiningGame
             foreach (var i in Scene.GameManager.GetMap().GetCollidedBounds(this.Bounds))
                 CollisionX(i);
 
+            // Grounded only while a downward collision below sets it again, so walking off a
+            // ledge leaves no jump in mid-air.
+            isGrounded = false;
             _position.Y += _velocity.Y * deltaLaikas * 60;
 
             foreach (var i in entities)

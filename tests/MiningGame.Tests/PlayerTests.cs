@@ -53,5 +53,24 @@ namespace MiningGame.Tests
             Hold(300, Keys.D);
             Assert.Equal(new Vector2(31 * 16 - 12, 40 * 16 - 24), m_Player.GetPosition());
         }
+
+        [Fact]
+        public void JumpingTakesOffOnlyFromTheGround()
+        {
+            float floor = m_Player.GetPosition().Y;
+            Hold(1);
+            Hold(1, Keys.Space);
+            Hold(10);
+            Assert.True(m_Player.GetPosition().Y < floor - 16);
+            Hold(120);
+            Assert.Equal(floor, m_Player.GetPosition().Y);
+
+            // Walked off the ledge, Space in mid-air does not stop the fall.
+            for (int i = 0; i < 200 && m_Player.GetPosition().Y < floor + 4; i++)
+                Hold(1, Keys.D);
+            float falling = m_Player.GetPosition().Y;
+            Hold(1, Keys.Space);
+            Assert.True(m_Player.GetPosition().Y > falling);
+        }
     }
 }
