@@ -336,10 +336,11 @@ namespace MiningGame
                 CollisionY(i);
 
 
+            // Hidden unless some interactable in the list is within 50 px this frame.
+            drawE = false;
             foreach (var i in entities)
             {
-                // Only interactables within 200 px are checked further; drawE changes only inside
-                // this check.
+                // Only interactables within 200 px are checked further.
                 if (i.Tag == EntityTag.Interactable &&
                     Collision.PointvsCircle(_position + new Vector2(_texture.Width / 2, _texture.Height / 2), new Circle(i.GetPosition() + new Vector2(i.GetTexture().Width / 2, i.GetTexture().Height / 2), 200)))
                 {
@@ -353,8 +354,6 @@ namespace MiningGame
                             i.Interact(this);
                         }
                     }
-                    else
-                        drawE = false;
                 }
             }
         }
