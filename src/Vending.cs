@@ -25,7 +25,7 @@ namespace MiningGame
             if (IsExit)
             {
                 player.FinishGame();
-                Scene.Sounds["Win"].CreateInstance().Play();
+                Scene.Sounds["Win"].Play();
                 return;
             }
 
@@ -33,10 +33,10 @@ namespace MiningGame
             // Stats are applied either way.
             if (Stats.X>0.1)
             {
-                Scene.Sounds["Pickaxe"].CreateInstance().Play();
+                Scene.Sounds["Pickaxe"].Play();
             } else
             {
-                Scene.Sounds["Pill"].CreateInstance().Play();
+                Scene.Sounds["Pill"].Play();
             }
 
             player.AddStats(Stats);
