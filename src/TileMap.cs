@@ -179,9 +179,8 @@ namespace MiningGame
 
                 for (int j = 0; j < numNodes; j++)
                 {
-                    // Looks objects up by id 1..count, so ids in the layer must run contiguously
-                    // from 1; a gap makes object_node null.
-                    XmlNode object_node = objectGroup.SelectSingleNode("object[@id='" + (j + 1) + "']");
+                    // Takes the objects in layer order; their ids are unique across the whole map.
+                    XmlNode object_node = objectGroup.SelectNodes("object")[j];
                     // Z holds the object's width, not a depth.
                     objects[j] = new Vector3(Convert.ToSingle(object_node.SelectSingleNode("@x").Value), Convert.ToSingle(object_node.SelectSingleNode("@y").Value), Convert.ToSingle(object_node.SelectSingleNode("@width").Value));
                 }
@@ -197,7 +196,7 @@ namespace MiningGame
 
                 for (int j = 0; j < numNodes; j++)
                 {
-                    XmlNode object_node = objectGroup2.SelectSingleNode("object[@id='" + (j + 1) + "']");
+                    XmlNode object_node = objectGroup2.SelectNodes("object")[j];
                     objects[j] = new Vector2(Convert.ToSingle(object_node.SelectSingleNode("@x").Value), Convert.ToSingle(object_node.SelectSingleNode("@y").Value));
                 }
 
