@@ -257,7 +257,7 @@ namespace MiningGame
             {
                 tiles[x + y * width] = new Tile();
                 tiles[x + y * width].Set = tileset;
-                tiles[x + y * width].Slice = new Rectangle((id - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((id - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing), tileWidth, tileHeight);
+                tiles[x + y * width].Slice = new Rectangle((id - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((id - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight);
             }
             else
             {
@@ -321,8 +321,8 @@ namespace MiningGame
         }
 
         /// <summary>
-        /// Copies back only into the blocks or foreground arrays; tiles are not rebuilt, so slices
-        /// for changed block ids stay as they were.
+        /// Copies back into the blocks or foreground arrays; blocks go through SetBlock, so each
+        /// cell's tile is rebuilt for its new id.
         /// </summary>
         public void LoadLayer(int[,] data, int index)
         {
@@ -333,7 +333,7 @@ namespace MiningGame
                     {
                         for (int j = 0; j < height; j++)
                         {
-                            blocks[i + j * width] = data[i, j];
+                            SetBlock(i, j, data[i, j]);
                         }
                     }
 
@@ -401,7 +401,7 @@ namespace MiningGame
                     pos.Y = y * tileHeight;
 
                     batch.Draw(tileset.Texture, pos, //Calculation for the position of the tile
-                        new Rectangle((t - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((float)(t - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing), tileWidth, tileHeight),
+                        new Rectangle((t - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((float)(t - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight),
                         Color.White * 1, 0f, Vector2.Zero, 1f * Vector2.One, SpriteEffects.None, 0);
                 }
             }

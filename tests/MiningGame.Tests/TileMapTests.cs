@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace MiningGame.Tests
@@ -9,6 +11,13 @@ namespace MiningGame.Tests
     [Collection("Game")]
     public class TileMapTests
     {
+        private GameFixture m_Fixture;
+
+        public TileMapTests(GameFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
         [Fact]
         public void LoadsLayersObjectsAndCollisionFromATmxLevel()
         {
@@ -32,6 +41,16 @@ namespace MiningGame.Tests
             Assert.Equal(3, map.GetBlock(3, 0));
             Assert.Single(map.GetCollidedBounds(new Bounds(20, 30, 8, 8)));
             Assert.Empty(map.GetCollidedBounds(new Bounds(20, 10, 8, 8)));
+
+            // A loaded layer's new block is drawn from its slice, inside the tileset's margin.
+            int[,] blocks = map.GetLayer(0);
+            blocks[3, 1] = 4;
+            map.LoadLayer(blocks, 0);
+            SpriteBatch batch = new SpriteBatch(m_Fixture.Game.GraphicsDevice);
+            batch.Begin();
+            List<Tile> drawn = map.Draw(batch, 0, 0, 4, 3);
+            batch.End();
+            Assert.Contains(drawn, tile => tile.Slice == new Rectangle(3 * 16 + 1, 1, 16, 16));
 
             map.RecalculateLightAtPos(new Vector2(1 * 16 + 4, 4));
             Assert.Equal(1, map.GetLuminosity(1, 0));
