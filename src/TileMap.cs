@@ -269,9 +269,9 @@ namespace MiningGame
         {
             // Converts a world position to tile coordinates using a fixed 16 px tile.
             Vector2 c = Vector2.Floor(b / 16f);
-            lighting[(int)System.Math.Max(System.Math.Min(c.X, width), 0) + (int)System.Math.Max(System.Math.Min(c.Y, height), 0) * width] = 5;
+            lighting[(int)System.Math.Max(System.Math.Min(c.X, width - 1), 0) + (int)System.Math.Max(System.Math.Min(c.Y, height - 1), 0) * width] = 5;
 
-            LightSpread((int)System.Math.Max(System.Math.Min(c.X, width), 0), (int)System.Math.Max(System.Math.Min(c.Y, height), 0));
+            LightSpread((int)System.Math.Max(System.Math.Min(c.X, width - 1), 0), (int)System.Math.Max(System.Math.Min(c.Y, height - 1), 0));
         }
 
         private void LightSpread(int v1, int v2)

@@ -57,6 +57,10 @@ namespace MiningGame.Tests
             Assert.Equal(0.8f, map.GetLuminosity(2, 0));
             Assert.Equal(0.8f, map.GetLuminosity(1, 1));
             Assert.Equal(0.2f, map.GetLuminosity(3, 2), 0.001f);
+
+            // Past the right edge of the last row, the light stays on the map's last cell.
+            map.RecalculateLightAtPos(new Vector2(4 * 16 + 4, 2 * 16 + 4));
+            Assert.Equal(1, map.GetLuminosity(3, 2));
         }
     }
 }
