@@ -44,20 +44,20 @@ namespace MiningGame {
         public void Set(int x, int y, uint val) {
             // x must lie in 0..Width*16-1 and y in 0..Height*16-1, since nothing here checks them.
             // Example: tile (35, 4) is tile (3, 4) of chunk (2, 0).
-            int chunkX = (int) System.MathF.Floor(x / 16f);
-            int chunkY = (int) System.MathF.Floor(y / 16f);
-            int cX = x % 16;
-            int cY = y % 16;
+            int chunkX = (int) System.MathF.Floor(x / (float)CHUNKSIZE);
+            int chunkY = (int) System.MathF.Floor(y / (float)CHUNKSIZE);
+            int cX = x % CHUNKSIZE;
+            int cY = y % CHUNKSIZE;
 
             m_Chunks[chunkX + Width * chunkY].Set(cX, cY, val);
         }
 
         //x/y here are absolute, so chunk offset is NOT taken into account
         public uint Get(int x, int y) {
-            int chunkX = (int) System.MathF.Floor(x / 16f);
-            int chunkY = (int) System.MathF.Floor(y / 16f);
-            int cX = x % 16;
-            int cY = y % 16;
+            int chunkX = (int) System.MathF.Floor(x / (float)CHUNKSIZE);
+            int chunkY = (int) System.MathF.Floor(y / (float)CHUNKSIZE);
+            int cX = x % CHUNKSIZE;
+            int cY = y % CHUNKSIZE;
 
             return m_Chunks[chunkX + Width * chunkY].Get(cX, cY);
         }
@@ -65,7 +65,7 @@ namespace MiningGame {
         //Get value at absolute pos, but dont crash if x/y is out of bounds
         public uint GetSafe(int x, int y) {
             // Tiles outside the map read as Bedrock, so the map edge counts as solid for lighting.
-            if (x < 0 || x >= Width * 16 || y < 0 || y >= Height * 16) return (uint)BlockType.Bedrock;
+            if (x < 0 || x >= Width * CHUNKSIZE || y < 0 || y >= Height * CHUNKSIZE) return (uint)BlockType.Bedrock;
             
             return Get(x, y);
         }
@@ -73,8 +73,8 @@ namespace MiningGame {
         //This function gets a value from an absolute position, assuming the coords are NEVER out of bounds
         public uint GetAtPos(Vector2 position) {
             // Pixels to tiles: pixel (40, 17) is tile (2, 1).
-            int x = (int)(position.X / 16);
-            int y = (int)(position.Y / 16);
+            int x = (int)(position.X / TILESIZE);
+            int y = (int)(position.Y / TILESIZE);
 
             return Get(x, y);
         }
@@ -82,27 +82,27 @@ namespace MiningGame {
         //This function gets a value from an absolute position, but if coords are out of bounds it won't crash
         public uint GetAtPosSafe(Vector2 position) {
             // These bounds are in pixels: Width chunks of 16 tiles of 16 pixels.
-            if (position.X < 0 || position.X >= Width * 16 * 16 || position.Y < 0 || position.Y >= Height * 16 * 16) return (uint)BlockType.Bedrock;
+            if (position.X < 0 || position.X >= Width * CHUNKSIZE * TILESIZE || position.Y < 0 || position.Y >= Height * CHUNKSIZE * TILESIZE) return (uint)BlockType.Bedrock;
 
             return GetAtPos(position);
         }
 
         public void SetAtPosSafe(Vector2 position, uint val) {
-            if (position.X < 0 || position.X >= Width * 16 * 16 || position.Y < 0 || position.Y >= Height * 16 * 16) return;
+            if (position.X < 0 || position.X >= Width * CHUNKSIZE * TILESIZE || position.Y < 0 || position.Y >= Height * CHUNKSIZE * TILESIZE) return;
 
             SetAtPos(position, val);
         }
 
         public void SetAtPos(Vector2 position, uint val) {
-            int x = (int) (position.X / 16);
-            int y = (int) (position.Y / 16);
+            int x = (int) (position.X / TILESIZE);
+            int y = (int) (position.Y / TILESIZE);
 
             Set(x, y, val);
         }
 
         public Vector2 GetRelPos(Vector2 position) {
-            int x = (int) (position.X / 16);
-            int y = (int) (position.Y / 16);
+            int x = (int) (position.X / TILESIZE);
+            int y = (int) (position.Y / TILESIZE);
 
             return new Vector2(x, y);
         }
@@ -110,10 +110,10 @@ namespace MiningGame {
         public Chunk GetChunk(int x, int y) {
             // Takes tile coordinates and returns the chunk holding that tile, or null outside the
             // map.
-            if (x < 0 || x >= 16 * Width || y < 0 || y >= 16 * Height) return null;
+            if (x < 0 || x >= CHUNKSIZE * Width || y < 0 || y >= CHUNKSIZE * Height) return null;
 
-            int chunkX = (int) System.MathF.Floor((float)x / 16f);
-            int chunkY = (int) System.MathF.Floor((float)y / 16f);
+            int chunkX = (int) System.MathF.Floor(x / (float)CHUNKSIZE);
+            int chunkY = (int) System.MathF.Floor(y / (float)CHUNKSIZE);
             return m_Chunks[chunkX + Width * chunkY];
         }
         
@@ -128,7 +128,7 @@ namespace MiningGame {
             Vector2 origin = new Vector2(bounds.Left, bounds.Top);
             // Chunk of the box's top-left corner, still fractional: pixel (300, 40) gives tile
             // (18, 2), so chunk (1.125, 0.125).
-            Vector2 unroundedTopRightChunk = GetRelPos(origin) / new Vector2(16f);
+            Vector2 unroundedTopRightChunk = GetRelPos(origin) / new Vector2(CHUNKSIZE);
 
             // Collects the top-left tile of each in-map chunk in the 3x3 block around that chunk,
             // such as (16, 0) for chunk (1, 0). Both offsets run -1..1, so the block is covered
@@ -137,8 +137,8 @@ namespace MiningGame {
             for (int y = -1; y <= 1; y++) {
                 for (int x = -1; x <= 1; x++) {
                     //round down
-                    Vector2 topRightChunk = new Vector2((int) unroundedTopRightChunk.X + y, (int) unroundedTopRightChunk.Y + x) * 16;
-                    if (topRightChunk.X < 0 || topRightChunk.X >= Width * 16 || topRightChunk.Y < 0 || topRightChunk.Y >= Height * 16) continue;
+                    Vector2 topRightChunk = new Vector2((int) unroundedTopRightChunk.X + y, (int) unroundedTopRightChunk.Y + x) * CHUNKSIZE;
+                    if (topRightChunk.X < 0 || topRightChunk.X >= Width * CHUNKSIZE || topRightChunk.Y < 0 || topRightChunk.Y >= Height * CHUNKSIZE) continue;
 
                     chunks.Add(topRightChunk);
                 }
@@ -151,13 +151,13 @@ namespace MiningGame {
 
             List<Vector2> chunks = GetChunksCollision(bounds);
             foreach(Vector2 chunk in chunks) {
-                for (int iY = 0; iY < 16; iY++) {
-                    for (int iX = 0; iX < 16; iX++) {
+                for (int iY = 0; iY < CHUNKSIZE; iY++) {
+                    for (int iX = 0; iX < CHUNKSIZE; iX++) {
                         // Every chunk origin passed the map check, so these tile reads stay in
                         // range. Tile value 0 never collides.
                         if (Get((int) (chunk.X + iX), (int) (chunk.Y + iY)) == 0) continue;
 
-                        Bounds testedBounds = new Bounds((chunk.X + iX) * 16, (chunk.Y + iY) * 16, 16, 16);
+                        Bounds testedBounds = new Bounds((chunk.X + iX) * TILESIZE, (chunk.Y + iY) * TILESIZE, TILESIZE, TILESIZE);
                         if (Collision.AABBvsAABB(bounds, testedBounds)) {
                             collidedBounds.Add(testedBounds);
                         }
@@ -186,16 +186,16 @@ namespace MiningGame {
 
         public void RecalculateLight() {
             //This function shouldn't be used at runtime
-            for (int y = 0; y < Height * 16; y++) {
-                for (int x = 0; x < Width * 16; x++) {
+            for (int y = 0; y < Height * CHUNKSIZE; y++) {
+                for (int x = 0; x < Width * CHUNKSIZE; x++) {
                     uint value = GetSafe(x, y);
                     // Empty tiles are skipped and keep whatever light value they already had.
                     if (value == (uint)BlockType.None) continue;
 
-                    int chunkX = x / 16;
-                    int chunkY = y / 16;
-                    int chunkTileX = x % 16;
-                    int chunkTileY = y % 16;
+                    int chunkX = x / CHUNKSIZE;
+                    int chunkY = y / CHUNKSIZE;
+                    int chunkTileX = x % CHUNKSIZE;
+                    int chunkTileY = y % CHUNKSIZE;
 
                     m_Light[chunkX + Width * chunkY].Set(chunkTileX, chunkTileY, GetLuminosity(x, y));
                 }
@@ -203,14 +203,14 @@ namespace MiningGame {
         }
 
         public void RecalculateChunkLight(int x, int y) {
-            for (int iY = 0; iY < 16; iY++) {
-                for (int iX = 0; iX < 16; iX++) {
-                    uint value = GetSafe(x * 16 + iX, y * 16 + iY);
+            for (int iY = 0; iY < CHUNKSIZE; iY++) {
+                for (int iX = 0; iX < CHUNKSIZE; iX++) {
+                    uint value = GetSafe(x * CHUNKSIZE + iX, y * CHUNKSIZE + iY);
                     if (value == (uint)BlockType.None) continue;
 
                     // x and y are chunk coordinates and must be inside the map, which
                     // RecalculateLightAtPos checks.
-                    m_Light[x + Width * y].Set(iX, iY, GetLuminosity(iX + x * 16, iY + y * 16));
+                    m_Light[x + Width * y].Set(iX, iY, GetLuminosity(iX + x * CHUNKSIZE, iY + y * CHUNKSIZE));
                 }
             }
         }
@@ -218,7 +218,7 @@ namespace MiningGame {
         public void RecalculateLightAtPos(Vector2 position) {
             // Pixels to whole tiles, then to a fractional chunk: pixel (600, 100) gives tile (37,
             // 6), chunk (2.3125, 0.375), truncated to (2, 0).
-            Vector2 chunkPos = Vector2.Floor(position / 16f) / 16;
+            Vector2 chunkPos = Vector2.Floor(position / TILESIZE) / CHUNKSIZE;
 
             // Luminosity reads two tiles in every direction, so a change can alter light in
             // neighbouring chunks. That is why all 3x3 chunks are recomputed.
@@ -236,10 +236,10 @@ namespace MiningGame {
         public void Draw(SpriteBatch spriteBatch, Camera camera) {
             for (int i=0;i< Width * Height; i++) {
                 // Pixel origin of chunk i. Chunks outside the camera's visible area are not drawn.
-                int x = (i % Width) * 16 * 16;
-                int y = (i / Width) * 16 * 16;
+                int x = (i % Width) * CHUNKSIZE * TILESIZE;
+                int y = (i / Width) * CHUNKSIZE * TILESIZE;
 
-                Bounds chunkBounds = new Bounds(x, y, 16 * 16, 16 * 16);
+                Bounds chunkBounds = new Bounds(x, y, CHUNKSIZE * TILESIZE, CHUNKSIZE * TILESIZE);
                 if (!Collision.AABBvsAABB(chunkBounds, camera.VisibleArea)) continue;
 
                 // m_Texture is null until SetTexture is called.
