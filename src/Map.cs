@@ -128,7 +128,7 @@ namespace MiningGame {
             Vector2 origin = new Vector2(bounds.Left, bounds.Top);
             // Chunk of the box's top-left corner, still fractional: pixel (300, 40) gives tile
             // (18, 2), so chunk (1.125, 0.125).
-            Vector2 unroundedTopRightChunk = GetRelPos(origin) / new Vector2(CHUNKSIZE);
+            Vector2 unroundedTopLeftChunk = GetRelPos(origin) / new Vector2(CHUNKSIZE);
 
             // Collects the top-left tile of each in-map chunk in the 3x3 block around that chunk,
             // such as (16, 0) for chunk (1, 0). Both offsets run -1..1, so the block is covered
@@ -137,10 +137,10 @@ namespace MiningGame {
             for (int y = -1; y <= 1; y++) {
                 for (int x = -1; x <= 1; x++) {
                     //round down
-                    Vector2 topRightChunk = new Vector2((int) unroundedTopRightChunk.X + y, (int) unroundedTopRightChunk.Y + x) * CHUNKSIZE;
-                    if (topRightChunk.X < 0 || topRightChunk.X >= Width * CHUNKSIZE || topRightChunk.Y < 0 || topRightChunk.Y >= Height * CHUNKSIZE) continue;
+                    Vector2 chunkOrigin = new Vector2((int) unroundedTopLeftChunk.X + y, (int) unroundedTopLeftChunk.Y + x) * CHUNKSIZE;
+                    if (chunkOrigin.X < 0 || chunkOrigin.X >= Width * CHUNKSIZE || chunkOrigin.Y < 0 || chunkOrigin.Y >= Height * CHUNKSIZE) continue;
 
-                    chunks.Add(topRightChunk);
+                    chunks.Add(chunkOrigin);
                 }
             }
             return chunks;
@@ -224,11 +224,11 @@ namespace MiningGame {
             // neighbouring chunks. That is why all 3x3 chunks are recomputed.
             for (int y = -1; y <= 1; y++) {
                 for (int x = -1; x <= 1; x++) {
-                    int twistedX = (int) chunkPos.X + y;
-                    int twistedY = (int) chunkPos.Y + x;
-                    if (twistedX < 0 || twistedX >= Width || twistedY < 0 || twistedY >= Height) continue;
+                    int chunkX = (int) chunkPos.X + y;
+                    int chunkY = (int) chunkPos.Y + x;
+                    if (chunkX < 0 || chunkX >= Width || chunkY < 0 || chunkY >= Height) continue;
 
-                    RecalculateChunkLight(twistedX, twistedY);
+                    RecalculateChunkLight(chunkX, chunkY);
                 }
             }
         }
