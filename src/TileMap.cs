@@ -156,7 +156,7 @@ namespace MiningGame
                             // / tileset.Width, each step being tile size plus spacing, offset by
                             // the margin. Example: with 5 columns and 16 px tiles with spacing 2
                             // and margin 1, gid 7 is column 1, row 1, giving (19, 19).
-                            tiles[i].Slice = new Rectangle(((Convert.ToInt32(data[i]) - 1) % tileset.Width) * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((float)(Convert.ToInt32(data[i]) - 1)/(float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight);
+                            tiles[i].Slice = new Rectangle(((Convert.ToInt32(data[i]) - 1) % tileset.Width) * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((Convert.ToInt32(data[i]) - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight);
                         }
                         else
                         {
@@ -265,24 +265,24 @@ namespace MiningGame
             }
         }
 
-        internal void RecalculateLightAtPos(Vector2 b)
+        internal void RecalculateLightAtPos(Vector2 position)
         {
             // Converts a world position to tile coordinates using a fixed 16 px tile.
-            Vector2 c = Vector2.Floor(b / 16f);
-            lighting[(int)System.Math.Max(System.Math.Min(c.X, width - 1), 0) + (int)System.Math.Max(System.Math.Min(c.Y, height - 1), 0) * width] = 5;
+            Vector2 tile = Vector2.Floor(position / 16f);
+            lighting[(int)System.Math.Max(System.Math.Min(tile.X, width - 1), 0) + (int)System.Math.Max(System.Math.Min(tile.Y, height - 1), 0) * width] = 5;
 
-            LightSpread((int)System.Math.Max(System.Math.Min(c.X, width - 1), 0), (int)System.Math.Max(System.Math.Min(c.Y, height - 1), 0));
+            LightSpread((int)System.Math.Max(System.Math.Min(tile.X, width - 1), 0), (int)System.Math.Max(System.Math.Min(tile.Y, height - 1), 0));
         }
 
-        private void LightSpread(int v1, int v2)
+        private void LightSpread(int x, int y)
         {
             int radius = 6;
 
-            for(int i = v2 - radius; i < v2 + radius; i++)
+            for(int i = y - radius; i < y + radius; i++)
             {
-                for (int j = v1 - radius; j < v1 + radius; j++)
+                for (int j = x - radius; j < x + radius; j++)
                 {
-                    lighting[System.Math.Max(System.Math.Min(j, width - 1), 0) + System.Math.Max(System.Math.Min(i, height - 1), 0) * width] = (int)System.Math.Max((float)lighting[System.Math.Max(System.Math.Min(j, width - 1), 0) + System.Math.Max(System.Math.Min(i, height - 1), 0) * width], 5 - (System.Math.Abs(i - v2) + System.Math.Abs(j - v1)));
+                    lighting[System.Math.Max(System.Math.Min(j, width - 1), 0) + System.Math.Max(System.Math.Min(i, height - 1), 0) * width] = System.Math.Max(lighting[System.Math.Max(System.Math.Min(j, width - 1), 0) + System.Math.Max(System.Math.Min(i, height - 1), 0) * width], 5 - (System.Math.Abs(i - y) + System.Math.Abs(j - x)));
                 }
             }
         }
@@ -374,7 +374,7 @@ namespace MiningGame
 
                     batch.Draw(tileset.Texture, pos, //Calculation for the position of the tile
                         tiles[a + y * width].Slice,
-                        Color.White * GetLuminosity(a, y), 0f, Vector2.Zero, 1f * Vector2.One, SpriteEffects.None, 0);
+                        Color.White * GetLuminosity(a, y), 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0);
 
                     drawnTiles.Add(tiles[a + y * width]);
                 }
@@ -401,8 +401,8 @@ namespace MiningGame
                     pos.Y = y * tileHeight;
 
                     batch.Draw(tileset.Texture, pos, //Calculation for the position of the tile
-                        new Rectangle((t - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((float)(t - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight),
-                        Color.White * 1, 0f, Vector2.Zero, 1f * Vector2.One, SpriteEffects.None, 0);
+                        new Rectangle((t - 1) % tileset.Width * (tileWidth + tileset.Spacing) + tileset.Margin, (int)System.Math.Floor((t - 1) / (float)tileset.Width) * (tileHeight + tileset.Spacing) + tileset.Margin, tileWidth, tileHeight),
+                        Color.White, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0);
                 }
             }
             // Foreground tiles are never added, so this list is always empty.
@@ -412,7 +412,7 @@ namespace MiningGame
         //list bounds not tiles
         public List<Bounds> GetCollidedBounds(Bounds entityBounds)
         {
-            List<Bounds> drawnTiles = new List<Bounds>();
+            List<Bounds> collidedBounds = new List<Bounds>();
             // Only tests the cells under the entity's box, from the floor of its left edge to the
             // floor of its right edge, instead of the whole map.
             for (int a = (int)System.Math.Floor(entityBounds.Left / tileWidth); a <= (int)System.Math.Floor(entityBounds.Right / tileWidth); a++)
@@ -423,15 +423,14 @@ namespace MiningGame
                     if (t <= 0)
                         continue;
 
-                    Bounds b;
-                    b = new Bounds(a * tileWidth, y * tileHeight, tileWidth, tileHeight);
+                    Bounds b = new Bounds(a * tileWidth, y * tileHeight, tileWidth, tileHeight);
 
                     if(Collision.AABBvsAABB(entityBounds, b))
                     {
-                        drawnTiles.Add(b);
+                        collidedBounds.Add(b);
                     }
                 }
-            return drawnTiles;
+            return collidedBounds;
         }
     }
 }
