@@ -108,7 +108,7 @@ namespace MiningGame
         /// <summary>
         /// Fills the empty cell at a world pixel inside the map with type, for one block.
         /// </summary>
-        public void Place(Vector2 position, int type, ref int blocks)
+        public void Place(Vector2 position, Map.BlockType type, ref int blocks)
         {
             if (m_Map.GetAtPosSafe(position) != (uint)Map.BlockType.None)
                 return;

@@ -18,7 +18,7 @@ namespace MiningGame
         /// <summary>
         /// Range is 64 px, four 16 px tiles, measured from the centre of the sprite to the mouse.
         /// </summary>
-        private float max_speed_x = 3f, max_speed_y = 15f, friction = 0.4f, m_Strength = 0.5f, range = 16 * 4, rotationalVelocity, rotationalAcceleration, rotation;
+        private float max_speed_x = 3f, max_speed_y = 15f, friction = 0.4f, m_Strength = 0.5f, range = Map.TILESIZE * 4, rotationalVelocity, rotationalAcceleration, rotation;
         public static int UIScale = 4;
         private int dir = 1;
 
@@ -94,7 +94,7 @@ namespace MiningGame
                 mouse = Mouse.GetState();
                 Vector2 mouseCoordinates = Scene.GameManager.GetCamera().VecToRelative(new Vector2(mouse.X, mouse.Y));
                 // Snaps the mouse to the top-left corner of the 16 px cell it is over.
-                Vector2 relativePosition = Vector2.Floor(mouseCoordinates / 16) * 16;
+                Vector2 relativePosition = Vector2.Floor(mouseCoordinates / Map.TILESIZE) * Map.TILESIZE;
 
                 if (Vector2.Distance(_position + new Vector2(_texture.Width / 2, _texture.Height / 2), mouseCoordinates) <= range)
                 {
@@ -109,9 +109,9 @@ namespace MiningGame
 
                     // Placement is refused when the new cell would overlap the player, so the
                     // player cannot be walled inside a block.
-                    if (mouse.RightButton == ButtonState.Pressed && blocks > 0 && !Collision.AABBvsAABB(Bounds, new Bounds(relativePosition, 16, 16)))
+                    if (mouse.RightButton == ButtonState.Pressed && blocks > 0 && !Collision.AABBvsAABB(Bounds, new Bounds(relativePosition, Map.TILESIZE, Map.TILESIZE)))
                     {
-                        breaker.Place(mouseCoordinates, 6, ref blocks);
+                        breaker.Place(mouseCoordinates, Map.BlockType.Block, ref blocks);
                         Scene.GameManager.GetMap().RecalculateLightAtPos(mouseCoordinates);
 
                         dir = System.Math.Sign(relativePosition.X - _position.X + _texture.Width / 2);
@@ -164,7 +164,7 @@ namespace MiningGame
 
 
             // Light is sampled one tile below the top-left cell of the player.
-            float lightLevel = Scene.GameManager.GetMap().GetLuminosity((int)_position.X / 16, (int)_position.Y / 16 + 1);
+            float lightLevel = Scene.GameManager.GetMap().GetLuminosity((int)_position.X / Map.TILESIZE, (int)_position.Y / Map.TILESIZE + 1);
 
             spriteBatch.Draw(_texture, _position, _texture.Bounds, Color.White * lightLevel, 0f, Vector2.Zero, Vector2.One, se, 0f);
 
@@ -178,7 +178,7 @@ namespace MiningGame
 
             mouse = Mouse.GetState();
             Vector2 mouseCoordinates = Scene.GameManager.GetCamera().VecToRelative(new Vector2(mouse.X, mouse.Y));
-            Vector2 relativePosition = Vector2.Floor(mouseCoordinates / 16) * 16;
+            Vector2 relativePosition = Vector2.Floor(mouseCoordinates / Map.TILESIZE) * Map.TILESIZE;
             if (Vector2.Distance(_position + new Vector2(_texture.Width / 2, _texture.Height / 2), mouseCoordinates) <= range)
             {
                 spriteBatch.Draw(selectorTexture, relativePosition, Color.White);
@@ -209,10 +209,10 @@ namespace MiningGame
             UI.DrawText(gold.ToString(), new Vector2(goldTexture.Width * UIScale + 20, 20), UIScale, Color.White);
 
             UI.Draw(blockTexture, new Vector2(10, 100), Vector2.One * UIScale, Vector2.Zero, 0f, Color.White);
-            UI.DrawText((blocks).ToString(), new Vector2(blockTexture.Width * UIScale + 20, 100), UIScale, Color.White);
+            UI.DrawText(blocks.ToString(), new Vector2(blockTexture.Width * UIScale + 20, 100), UIScale, Color.White);
 
             UI.Draw(timeTexture, new Vector2(10, 180), Vector2.One * UIScale, Vector2.Zero, 0f, Color.White);
-            UI.DrawText((string.Format("{0:F0}", deathTimer.TimeLeft)).ToString(), new Vector2(timeTexture.Width * UIScale + 20, 180), UIScale, Color.White);
+            UI.DrawText(string.Format("{0:F0}", deathTimer.TimeLeft), new Vector2(timeTexture.Width * UIScale + 20, 180), UIScale, Color.White);
 
             Vector2 compassPos = new Vector2(Scene.GameManager.GetCamera().Bounds.Width, 0) + new Vector2(-compassTexture.Width * UIScale - 30, 30);
 
@@ -296,7 +296,7 @@ namespace MiningGame
             }
         }
 
-        void CalculateMovement(float deltaLaikas, List<Entity> entities)
+        void CalculateMovement(float deltaTime, List<Entity> entities)
         {
             // The per-frame acceleration is added without dT, so only the position step below is
             // scaled to frame time.
@@ -310,7 +310,7 @@ namespace MiningGame
 
             // The X axis is moved and resolved before Y, so each push-out knows which axis it is
             // fixing; handling both together would snag on the corners of tiles.
-            _position.X += _velocity.X * deltaLaikas * 60;           
+            _position.X += _velocity.X * deltaTime * 60;           
 
             foreach(var i in entities)
             {
@@ -324,7 +324,7 @@ namespace MiningGame
             // Grounded only while a downward collision below sets it again, so walking off a
             // ledge leaves no jump in mid-air.
             isGrounded = false;
-            _position.Y += _velocity.Y * deltaLaikas * 60;
+            _position.Y += _velocity.Y * deltaTime * 60;
 
             foreach (var i in entities)
             {

@@ -69,9 +69,9 @@ namespace MiningGame.Tests
         public void PlacingFillsOnlyAnEmptyCellInsideTheMap()
         {
             m_Blocks = 2;
-            m_Breaker.Place(new Vector2(7 * 16 + 3, 2 * 16 + 3), (int)Map.BlockType.Block, ref m_Blocks);
-            m_Breaker.Place(new Vector2(2 * 16 + 3, 2 * 16 + 3), (int)Map.BlockType.Block, ref m_Blocks);
-            m_Breaker.Place(new Vector2(-5, 2 * 16 + 3), (int)Map.BlockType.Block, ref m_Blocks);
+            m_Breaker.Place(new Vector2(7 * 16 + 3, 2 * 16 + 3), Map.BlockType.Block, ref m_Blocks);
+            m_Breaker.Place(new Vector2(2 * 16 + 3, 2 * 16 + 3), Map.BlockType.Block, ref m_Blocks);
+            m_Breaker.Place(new Vector2(-5, 2 * 16 + 3), Map.BlockType.Block, ref m_Blocks);
 
             Assert.Equal((uint)Map.BlockType.Block, m_Map.Get(7, 2));
             Assert.Equal((uint)Map.BlockType.Dirt, m_Map.Get(2, 2));
