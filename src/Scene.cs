@@ -137,11 +137,10 @@ namespace MiningGame
             UI.SetupUI(spriteBatch, Font);
             if (Paused)
             {
-                // Holds the full viewport width and height; halved below to get the centre.
-                Vector2 screenCenter = new Vector2(GameManager.GetCamera().Bounds.Width, GameManager.GetCamera().Bounds.Height);
+                Vector2 screenSize = new Vector2(GameManager.GetCamera().Bounds.Width, GameManager.GetCamera().Bounds.Height);
                 // Title is drawn at 4x scale with its origin at its own centre, so it stays
                 // centred at any size.
-                UI.Draw(Assets["Title"], screenCenter / 2, new Vector2(4), new Vector2(Assets["Title"].Width / 2, Assets["Title"].Height / 2), 0, Color.White);
+                UI.Draw(Assets["Title"], screenSize / 2, new Vector2(4), new Vector2(Assets["Title"].Width / 2, Assets["Title"].Height / 2), 0, Color.White);
             }
             for (int i = 0; i < m_Entities.Count; i++)
             {
